@@ -11,7 +11,7 @@ namespace WelraRio
         public void GetSignatureDictionary(PdfDictionary sig)
 
         {
-            sig.Put(PdfName.NAME, new PdfString(fullName, "Unicode"));
+            sig.Put(PdfName.Name, new PdfString(fullName, "UnicodeBig"));
         }
 
     }

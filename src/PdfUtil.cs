@@ -450,14 +450,14 @@ namespace WelraRio
                             new iTextSharp.text.Rectangle(left, bottom, left + width, bottom + height),
                             pageIndex + 1, null);
 
-                        TSAClientBouncyCastle tsc = null;
+                        TsaClientBouncyCastle tsc = null;
                         if (timeStampUrl != null && !timeStampUrl.Trim().Equals(""))
                         {
-                            tsc = new TSAClientBouncyCastle(timeStampUrl); //timeStamp Server
+                            tsc = new TsaClientBouncyCastle(timeStampUrl); //timeStamp Server
                         }
 
                         MakeSignature.SignDetached(stamper.SignatureAppearance,
-                            external, certs, null, null, tsc, imgs.Length + 8192, CryptoStandard.CMS, signSeal);
+                            external, certs, null, null, tsc, imgs.Length + 8192, CryptoStandard.Cms, signSeal);
                         stamper.Close();
                         stamper.Dispose();
                         stamper = null;
@@ -597,14 +597,14 @@ namespace WelraRio
                             new iTextSharp.text.Rectangle(left, bottom, left + width, bottom + height),
                             pageIndex + 1, null);
 
-                        TSAClientBouncyCastle tsc = null;
+                        TsaClientBouncyCastle tsc = null;
                         if (timeStampUrl != null && !timeStampUrl.Trim().Equals(""))
                         {
-                            tsc = new TSAClientBouncyCastle(timeStampUrl); //timeStamp Server
+                            tsc = new TsaClientBouncyCastle(timeStampUrl); //timeStamp Server
                         }
 
                         MakeSignature.SignDetached(stamper.SignatureAppearance,
-                            external, certs, null, null, tsc, imgs.Length + 8192, CryptoStandard.CMS, signSeal);
+                            external, certs, null, null, tsc, imgs.Length + 8192, CryptoStandard.Cms, signSeal);
                         stamper.Close();
                         stamper.Dispose();
                         stamper = null;

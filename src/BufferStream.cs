@@ -8,14 +8,7 @@ namespace WelraRio
     public class BufferStream : MemoryStream
     {
         /// <summary>
-        /// 保留数据，不关闭
-        /// </summary>
-        public override void Close()
-        {
-        }
-
-        /// <summary>
-        /// 保留数据，不释放
+        /// Close和Dispose都经由此处，保留数据，不关闭
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -26,7 +19,7 @@ namespace WelraRio
         /// </summary>
         public void CloseBuffer()
         {
-            base.Close();
+            base.Dispose(true);
         }
 
         /// <summary>

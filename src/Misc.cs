@@ -44,7 +44,7 @@ namespace WelraRio
 
         private static unsafe UnmanagedMemoryStream CopyToMemory(byte[] data)
         {
-            IntPtr ptr = Marshal.AllocHGlobal(Math.Max(data.Length, 1));
+            IntPtr ptr = Marshal.AllocHGlobal(data.Length);
             Marshal.Copy(data, 0, ptr, data.Length);
             return new UnmanagedMemoryStream((byte*)ptr.ToPointer(), data.Length, data.Length, FileAccess.ReadWrite);
         }

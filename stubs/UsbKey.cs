@@ -2,6 +2,7 @@
 // 真实设备在此无法获得；本类在内存中生成密钥对、证书和GB/T 38540-2020结构的印章，私钥不离开本类。
 using System;
 using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
@@ -39,7 +40,6 @@ namespace WelraRio
             usbKey.certificate = NewCertificate("CN=" + name, userKeys).GetEncoded();
             X509Certificate makerCert = NewCertificate("CN=" + name + " Seal Maker", makerKeys);
 
-            DateTime now = DateTime.UtcNow;
             DerSequence sealInfo = new DerSequence(
                 new DerSequence(new DerIA5String("ES"), new DerInteger(4), new DerIA5String("UsbKey")),
                 new DerIA5String(Guid.NewGuid().ToString("N")),
@@ -48,23 +48,17 @@ namespace WelraRio
                     new DerUtf8String(name),
                     new DerInteger(1),
                     new DerSequence(new DerOctetString(usbKey.certificate)),
-                    new DerGeneralizedTime(now),
+                    new DerGeneralizedTime(DateTime.UtcNow),
                     new DerGeneralizedTime(validStart.ToUniversalTime()),
                     new DerGeneralizedTime(validEnd.ToUniversalTime())),
                 new DerSequence(new DerIA5String("PNG"), new DerOctetString(picture), new DerInteger(40), new DerInteger(40)));
-            ISigner signer = SignerUtilities.GetSigner(SIGN_ALGORITHM);
-            signer.Init(true, makerKeys.Private);
-            byte[] info = sealInfo.GetDerEncoded();
-            signer.BlockUpdate(info, 0, info.Length);
             usbKey.seal = new DerSequence(
                 sealInfo,
                 new DerOctetString(makerCert.GetEncoded()),
-                PkcsSha256WithRsa,
-                new DerBitString(signer.GenerateSignature())).GetDerEncoded();
+                PkcsObjectIdentifiers.Sha256WithRsaEncryption,
+                new DerBitString(Sign(makerKeys.Private, sealInfo.GetDerEncoded()))).GetDerEncoded();
             return usbKey;
         }
-
-        private static readonly DerObjectIdentifier PkcsSha256WithRsa = new DerObjectIdentifier("1.2.840.113549.1.1.11");
 
         /// <summary>
         /// 导出签名证书的DER编码
@@ -95,8 +89,13 @@ namespace WelraRio
         /// </summary>
         public byte[] SignData(byte[] data)
         {
+            return Sign(privateKey, data);
+        }
+
+        private static byte[] Sign(AsymmetricKeyParameter key, byte[] data)
+        {
             ISigner signer = SignerUtilities.GetSigner(SIGN_ALGORITHM);
-            signer.Init(true, privateKey);
+            signer.Init(true, key);
             signer.BlockUpdate(data, 0, data.Length);
             return signer.GenerateSignature();
         }

@@ -381,7 +381,7 @@ namespace WelraRio
             bool bResult = false;
             try
             {
-                if ((int)reader.GetCertificationLevel() == 1)
+                if (reader.GetCertificationLevel() == PdfSignatureAppearance.CERTIFIED_NO_CHANGES_ALLOWED)
                 {
                     GlobalError.ClearError();
                     GlobalError.SetError(ErrorInfo.DOCUMENT_PROTECTED);
@@ -528,7 +528,7 @@ namespace WelraRio
             bool bResult = false;
             try
             {
-                if ((int)reader.GetCertificationLevel() == 1)
+                if (reader.GetCertificationLevel() == PdfSignatureAppearance.CERTIFIED_NO_CHANGES_ALLOWED)
                 {
                     GlobalError.ClearError();
                     GlobalError.SetError(ErrorInfo.DOCUMENT_PROTECTED);

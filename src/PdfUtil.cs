@@ -205,8 +205,7 @@ namespace WelraRio
                 GlobalError.SetError(ErrorInfo.HAS_NOT_OPEN);
                 return 0;
             }
-            int numPages = reader.NumberOfPages;
-            return numPages;
+            return reader.NumberOfPages;
         }
         public int GetPageWidth(int pageIndex)
         {
@@ -251,9 +250,7 @@ namespace WelraRio
             {
                 MemoryStream tempStream = new MemoryStream(picdata);
                 System.Drawing.Image image1 = System.Drawing.Image.FromStream(tempStream);
-                float reNewPicWidth = 113.385826f;
-
-                strPicWidth = reNewPicWidth.ToString();
+                strPicWidth = 113.385826f.ToString();
 
                 strPicHeight = 113.385826f.ToString();
 
@@ -425,8 +422,7 @@ namespace WelraRio
                 string sealpic = keySignCert.getSealPic(signCertHandle);
                 byte[] imgs = Convert.FromBase64String(sealpic);
                 DateTime dt = DateTime.Now;
-                FileStream fileTemp;
-                using (fos = fileTemp = new FileStream(filepath, FileMode.Create))
+                using (fos = new FileStream(filepath, FileMode.Create))
                 {
                     PdfStamper stamper = null;
                     using (stamper = PdfStamper.CreateSignature(reader, fos, '\0', null, true))
@@ -572,8 +568,7 @@ namespace WelraRio
                 string sealpic = keySignCert.getSealPic(signCertHandle);
                 byte[] imgs = Convert.FromBase64String(sealpic);
                 DateTime dt = DateTime.Now;
-                BufferStream ostrmBuffer = Global.GlobalStream = new BufferStream();
-                using (ostrmBuffer)
+                using (Global.GlobalStream = new BufferStream())
                 {
                     PdfStamper stamper = null;
                     using (stamper = PdfStamper.CreateSignature(reader, Global.GlobalStream, '\0', null, true))

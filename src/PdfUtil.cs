@@ -249,7 +249,7 @@ namespace WelraRio
             if (picdata != null)
             {
                 MemoryStream tempStream = new MemoryStream(picdata);
-                System.Drawing.Image image1 = System.Drawing.Image.FromStream(tempStream);
+                System.Drawing.Image image = System.Drawing.Image.FromStream(tempStream);
                 strPicWidth = 113.385826f.ToString();
 
                 strPicHeight = 113.385826f.ToString();
@@ -257,8 +257,8 @@ namespace WelraRio
                 tempStream.Close();
                 tempStream.Dispose();
                 tempStream = null;
-                image1.Dispose();
-                image1 = null;
+                image.Dispose();
+                image = null;
 
             }
             if (strPicWidth != null && !strPicWidth.Equals(string.Empty))
@@ -386,7 +386,7 @@ namespace WelraRio
                 }
                 KeyExternalSignature external = new KeyExternalSignature();
                 external.signCertHandle = signCertHandle;
-                SESealOP SESealOP = new SESealOP(null, null);
+                SESealOP sealOP = new SESealOP(null, null);
                 string seal = keySignCert.getSeal(signCertHandle);
                 if (seal == null || seal.Equals(""))
                 {
@@ -395,7 +395,7 @@ namespace WelraRio
                     return false;
                 }
                 //验证签名印章是否为用户的有效印章
-                SESeal signSeal = SESealOP.GetBase64SESeal(seal);
+                SESeal signSeal = sealOP.GetBase64SESeal(seal);
                 if (keySignCert.CheckSeal(signSeal) == false)
                 {
                     GlobalError.ClearError();
@@ -532,7 +532,7 @@ namespace WelraRio
                 }
                 KeyExternalSignature external = new KeyExternalSignature();
                 external.signCertHandle = signCertHandle;
-                SESealOP SESealOP = new SESealOP(null, null);
+                SESealOP sealOP = new SESealOP(null, null);
                 string seal = keySignCert.getSeal(signCertHandle);
                 if (seal == null || seal.Equals(""))
                 {
@@ -541,7 +541,7 @@ namespace WelraRio
                     return false;
                 }
                 //验证签名印章是否为用户的有效印章
-                SESeal signSeal = SESealOP.GetBase64SESeal(seal);
+                SESeal signSeal = sealOP.GetBase64SESeal(seal);
                 if (keySignCert.CheckSeal(signSeal) == false)
                 {
                     GlobalError.ClearError();
